@@ -70,7 +70,7 @@ namespace FileRecovery.Classes
                 FATType = FileSystemTypes.FAT16;
 
                 RootDirectorySector = (BPB_ResvdSecCnt + (BPB_NumFATs * FATSz));
-                FirstClusterSector = RootDirectorySector;
+                FirstClusterSector = FirstDataSector - 2UL * SectorsInCluster;
             }
             else
             {
@@ -92,7 +92,7 @@ namespace FileRecovery.Classes
 
             for (long sector = 0; sector < (long)FATSz; sector++)
             {
-                bytes = ReadSector(Pointer, (long)(BPB_ResvdSecCnt + (ulong)sector * BytesPerSector), Offset + offset);
+                bytes = ReadSector(Pointer, BytesPerSector, Offset + (long)(BPB_ResvdSecCnt + (ulong)sector) * BytesPerSector);
 
                 if (FATType == FileSystemTypes.FAT16)
                 {
@@ -101,6 +101,13 @@ namespace FileRecovery.Classes
                         c = BitConverter.ToUInt16(bytes, (int)n);
                         FatClusters[i] = c;
                         i++;
+                    }
+                }
+                else if (FATType == FileSystemTypes.FAT32)
+                {
+                    for (int n = 0; n < BytesPerSector; n += 4)
+                    {
+                        FatClusters[i++] = BitConverter.ToUInt32(bytes, n) & 0x0FFFFFFF;
                     }
                 }
             }
@@ -235,7 +242,8 @@ namespace FileRecovery.Classes
         {
             Dictionary<UInt64, FileSystemElement> entities = new Dictionary<UInt64, FileSystemElement>();
 
-            UInt32 cluster = (UInt32)((SectorNumber - FirstClusterSector) / SectorsInCluster);
+            // Cluster 0 stands for the FAT16 root directory, which lies before the data clusters.
+            UInt32 cluster = SectorNumber < FirstDataSector ? 0 : (UInt32)((SectorNumber - FirstClusterSector) / SectorsInCluster);
             List<UInt32> clusters = new List<UInt32>();
             if (cluster < CountOfClusters)
             {
@@ -260,7 +268,7 @@ namespace FileRecovery.Classes
                     break;
                 }
                 ProcessedClusters.Add(cl);
-                var sector = FirstClusterSector + (ulong)cl * SectorsInCluster;
+                var sector = cl == 0 ? RootDirectorySector : FirstClusterSector + (ulong)cl * SectorsInCluster;
                 bytes = ReadSector(Pointer, SectorsInCluster * BytesPerSector, Offset + (long)sector * BytesPerSector);
                 for (int i = 0; i < SectorsInCluster * BytesPerSector; i += 32)
                 {
@@ -560,42 +568,7 @@ namespace FileRecovery.Classes
             }
             else
             {
-                long totalBytes = 0;
-                int sectors = (int)BytesPerSector * 100;
-                long toBytes = (long)FI.Size / (int)BytesPerSector;
-
-                for (long sector = (long)FI.FirstFileSector; sector < (long)FI.FirstFileSector + toBytes; sector += 100)
-                {
-                    if (totalBytes + sectors > FI.Size)
-                    {
-                        sectors = (int)(FI.Size - totalBytes);
-                    }
-
-                    bytes = ReadSector(Pointer, sectors, Offset + sector * BytesPerSector);
-
-                    if (onlyPreview)
-                    {
-                        if (totalBytes < PreviewSize)
-                        {
-                            memoryStream.Write(bytes, 0, sectors);
-
-                        }
-                    }
-                    else
-                    {
-                        if (bw != null)
-                            bw.Write(bytes, 0, sectors);
-                    }
-
-                    totalBytes += sectors;
-
-                    RecoveredProgress += sectors;
-                    if (totalBytes > FI.Size || isCanceled) { break; }
-
-                }
-
-                if (bw != null)
-                    bw.Close();
+                RecoverSectors(FI, onlyPreview, bw, memoryStream);
             }
         }
 

@@ -75,7 +75,7 @@ namespace FileRecovery.Classes
 
             var bytes = ReadSector(handle, 512, offset);
 
-            FileSystem fs = GetFileSystemInternal(bytes, offset);
+            FileSystem fs = GetFileSystemInternal(bytes, offset, handle);
 
             if (fs != null)
             {
@@ -86,7 +86,7 @@ namespace FileRecovery.Classes
             }
             return fs;
         }
-        private static FileSystem GetFileSystemInternal(byte[] bytes, long offset)
+        private static FileSystem GetFileSystemInternal(byte[] bytes, long offset, IntPtr handle)
         {
             int start = 3;
             byte[] buffer = new byte[8];
@@ -110,6 +110,7 @@ namespace FileRecovery.Classes
             {
                 FAT32 fs = new FAT32();
                 fs.Offset = offset;
+                fs.Pointer = handle;
                 fs.ProcessFirstSector(bytes, offset);
                 return fs;
             }
@@ -126,7 +127,9 @@ namespace FileRecovery.Classes
 
                 if (name.Contains("FAT"))
                 {
-                    return new FAT16() { Offset = offset };
+                    FAT16 fs = new FAT16() { Offset = offset, Pointer = handle };
+                    fs.ProcessFirstSector(bytes, offset);
+                    return fs;
                 }
                 else
                 {
@@ -195,5 +198,63 @@ namespace FileRecovery.Classes
         }
 
         public abstract void RecoverFile(FileSystemElement FI, string Path, out MemoryStream memoryStream);
+
+        /// <summary>
+        /// Reads a file that has no data runs, such as a lost file of the full scan, from
+        /// FirstFileSector on for Size bytes: into memoryStream up to PreviewSize when onlyPreview,
+        /// else into bw, which it closes.
+        /// </summary>
+        protected void RecoverSectors(FileSystemElement FI, bool onlyPreview, BinaryWriter bw, MemoryStream memoryStream)
+        {
+            byte[] bytes;
+            long totalBytes = 0;
+            int sectors = (int)BytesPerSector * 100;
+            long toBytes = (long)FI.Size / (int)BytesPerSector;
+
+            for (long sector = (long)FI.FirstFileSector; sector < (long)FI.FirstFileSector + toBytes; sector += 100)
+            {
+                if (totalBytes + sectors > FI.Size)
+                {
+                    sectors = (int)(FI.Size - totalBytes);
+                }
+
+                bytes = ReadSector(Pointer, sectors, Offset + sector * BytesPerSector);
+
+                if (onlyPreview)
+                {
+                    if (totalBytes < PreviewSize)
+                    {
+                        memoryStream.Write(bytes, 0, sectors);
+
+                    }
+                }
+                else
+                {
+                    if (bw != null)
+                        bw.Write(bytes, 0, sectors);
+                }
+
+                totalBytes += sectors;
+
+                RecoveredProgress += sectors;
+                if (totalBytes > FI.Size || isCanceled) { break; }
+
+            }
+
+            if (bw != null)
+                bw.Close();
+        }
+
+        /// <summary>
+        /// Makes Files the root entry, named rootName, and the "Lost Files" entry.
+        /// </summary>
+        protected Dictionary<UInt64, FileSystemElement> GetRootEntries(string rootName)
+        {
+            RootDirectoryID = FileEntryRoot_Files;
+            Files = new Dictionary<UInt64, FileSystemElement>();
+            Files.Add(FileEntryRoot_Files, new FileSystemElement() { Name = rootName, FileReference = FileEntryRoot_Files });
+            Files.Add(FileEntryRoot_LostFiles, new FileSystemElement() { Name = "Lost Files", FileReference = FileEntryRoot_LostFiles });
+            return Files;
+        }
     }
 }

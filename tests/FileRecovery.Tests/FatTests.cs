@@ -1,0 +1,82 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using FileRecovery.Classes;
+using Xunit;
+
+namespace FileRecovery.Tests
+{
+    public class FatTests : System.IDisposable
+    {
+        public static readonly byte[] Jpeg = { 0xFF, 0xD8, 0xFF, 0xE0 };
+        public static readonly byte[] Png = { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A };
+        private readonly DiskImage disk = new DiskImage();
+
+        public void Dispose()
+        {
+            disk.Dispose();
+        }
+
+        /// <summary>
+        /// The root holds a text file and a deleted JPEG; Folder holds a deleted PNG and a text file.
+        /// </summary>
+        private FileSystem MakeFat16(int sizeMiB)
+        {
+            File.WriteAllText(disk["note.txt"], "a note");
+            File.WriteAllText(disk["inner.txt"], "a text in a folder");
+            disk.Write("holiday photo.jpg", 20000, Jpeg);
+            disk.Write("a picture.png", 10000, Png);
+            return disk.MakeFatDisk(16, sizeMiB, "mcopy -i IMG note.txt 'holiday photo.jpg' ::/; mmd -i IMG ::/Folder; "
+                + "mcopy -i IMG 'a picture.png' inner.txt ::/Folder/; mdel -i IMG '::/holiday photo.jpg' '::/Folder/a picture.png'");
+        }
+
+        private static byte[] Recover(FileSystem fileSystem, FileSystemElement element, string path)
+        {
+            MemoryStream preview;
+            fileSystem.RecoverFile(element, path, out preview);
+            return File.ReadAllBytes(path);
+        }
+
+        [Fact]
+        public void Fat16ListsTheDeletedFilesWithTheirFolders()
+        {
+            FileSystem fileSystem = MakeFat16(64);
+            Dictionary<ulong, FileSystemElement> entries = fileSystem.GetFiles("C:");
+
+            var deleted = entries.Values.Where(e => e.IsFile && e.IsDeleted).ToDictionary(e => e.Name);
+            Assert.Equal(new[] { "a picture.png", "holiday photo.jpg" }, deleted.Keys.OrderBy(n => n));
+            Assert.Equal(20000, deleted["holiday photo.jpg"].Size);
+            Assert.Equal(fileSystem.RootDirectoryID, deleted["holiday photo.jpg"].ParentDirectoryID);
+            Assert.Equal("Folder", entries[deleted["a picture.png"].ParentDirectoryID].Name);
+            Assert.Contains(entries.Values, e => e.Name == "INNER.TXT" && e.IsFile && !e.IsDeleted);
+        }
+
+        [Theory]
+        [InlineData(64)]
+        [InlineData(300)]
+        public void Fat16RecoversADeletedFileOfSeveralClustersExactly(int sizeMiB)
+        {
+            FileSystem fileSystem = MakeFat16(sizeMiB);
+            var elements = fileSystem.GetFiles("C:").Values;
+
+            Assert.Equal(File.ReadAllBytes(disk["holiday photo.jpg"]), Recover(fileSystem, elements.Single(e => e.Name == "holiday photo.jpg"), disk["photo.out"]));
+            Assert.Equal(File.ReadAllBytes(disk["a picture.png"]), Recover(fileSystem, elements.Single(e => e.Name == "a picture.png"), disk["picture.out"]));
+        }
+
+        [Fact]
+        public void Fat32ListsAndRecoversADeletedFile()
+        {
+            byte[] photo = disk.Write("holiday photo.jpg", 30000, Jpeg);
+            disk.Write("picture.png", 20000, Png);
+            FileSystem fileSystem = disk.MakeFatDisk(32, 64, "mcopy -i IMG 'holiday photo.jpg' picture.png ::/; mdel -i IMG '::/holiday photo.jpg'");
+
+            var files = fileSystem.GetFiles("E:").Values.Where(e => e.IsFile).ToList();
+
+            Assert.Equal("FAT32", fileSystem.GetType().Name);
+            FileSystemElement deleted = Assert.Single(files, e => e.IsDeleted);
+            Assert.Equal("holiday photo.jpg", deleted.Name);
+            Assert.Contains(files, e => e.Name == "PICTURE.PNG" && !e.IsDeleted);
+            Assert.Equal(photo, Recover(fileSystem, deleted, disk["photo.out"]));
+        }
+    }
+}
