@@ -44,6 +44,7 @@ namespace FileRecovery
             FastScanStep.AfterStepChange += (step, next) =>
             {
                 FastScanResultStep.Items = FastScanStep.Items;
+                FastScanResultStep.FilteredItems = FastScanStep.Items;
                 FastScanResultStep.TotalSize = FastScanStep.TotalDeletedSize;
             };
             FastScanResultStep.AfterStepChange += (step, next) =>

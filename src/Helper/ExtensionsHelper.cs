@@ -21,7 +21,7 @@ namespace FileRecovery.Helper
 
         public static readonly Dictionary<string, ExtensionDescription> Extensions = new Dictionary<string, ExtensionDescription>();
 
-        public static ImageList images = new ImageList();
+        public static ImageList images = new ImageList() { ColorDepth = ColorDepth.Depth32Bit };
 
         static ExtensionsHelper()
         {
