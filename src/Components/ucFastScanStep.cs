@@ -204,7 +204,7 @@ namespace FileRecovery.Components
             {
                 doFullScan = true;
             }
-            else
+            else if (!doFullScan)
             {
                 SetAllControlsToStop();
             }
