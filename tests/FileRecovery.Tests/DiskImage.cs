@@ -69,6 +69,20 @@ namespace FileRecovery.Tests
             return FileRecovery.Classes.FileSystem.GetFileSystem(this["disk.img"], 1048576, sizeMiB * 1048576L);
         }
 
+        /// <summary>
+        /// A FAT16 disk whose root holds note.txt and a deleted "holiday photo.jpg" (20000 bytes) and
+        /// whose Folder holds a deleted "a picture.png" (10000 bytes) and inner.txt.
+        /// </summary>
+        public FileRecovery.Classes.FileSystem MakeFat16(int sizeMiB, string more = "")
+        {
+            File.WriteAllText(this["note.txt"], "a note");
+            File.WriteAllText(this["inner.txt"], "a text in a folder");
+            Write("holiday photo.jpg", 20000, FatTests.Jpeg);
+            Write("a picture.png", 10000, FatTests.Png);
+            return MakeFatDisk(16, sizeMiB, "mcopy -i IMG note.txt 'holiday photo.jpg' ::/; mmd -i IMG ::/Folder; "
+                + "mcopy -i IMG 'a picture.png' inner.txt ::/Folder/; mdel -i IMG '::/holiday photo.jpg' '::/Folder/a picture.png'; " + more);
+        }
+
         public void Dispose()
         {
             Directory.Delete(Folder, true);

@@ -17,19 +17,6 @@ namespace FileRecovery.Tests
             disk.Dispose();
         }
 
-        /// <summary>
-        /// The root holds a text file and a deleted JPEG; Folder holds a deleted PNG and a text file.
-        /// </summary>
-        private FileSystem MakeFat16(int sizeMiB)
-        {
-            File.WriteAllText(disk["note.txt"], "a note");
-            File.WriteAllText(disk["inner.txt"], "a text in a folder");
-            disk.Write("holiday photo.jpg", 20000, Jpeg);
-            disk.Write("a picture.png", 10000, Png);
-            return disk.MakeFatDisk(16, sizeMiB, "mcopy -i IMG note.txt 'holiday photo.jpg' ::/; mmd -i IMG ::/Folder; "
-                + "mcopy -i IMG 'a picture.png' inner.txt ::/Folder/; mdel -i IMG '::/holiday photo.jpg' '::/Folder/a picture.png'");
-        }
-
         private static byte[] Recover(FileSystem fileSystem, FileSystemElement element, string path)
         {
             MemoryStream preview;
@@ -40,7 +27,7 @@ namespace FileRecovery.Tests
         [Fact]
         public void Fat16ListsTheDeletedFilesWithTheirFolders()
         {
-            FileSystem fileSystem = MakeFat16(64);
+            FileSystem fileSystem = disk.MakeFat16(64);
             Dictionary<ulong, FileSystemElement> entries = fileSystem.GetFiles("C:");
 
             var deleted = entries.Values.Where(e => e.IsFile && e.IsDeleted).ToDictionary(e => e.Name);
@@ -56,7 +43,7 @@ namespace FileRecovery.Tests
         [InlineData(300)]
         public void Fat16RecoversADeletedFileOfSeveralClustersExactly(int sizeMiB)
         {
-            FileSystem fileSystem = MakeFat16(sizeMiB);
+            FileSystem fileSystem = disk.MakeFat16(sizeMiB);
             var elements = fileSystem.GetFiles("C:").Values;
 
             Assert.Equal(File.ReadAllBytes(disk["holiday photo.jpg"]), Recover(fileSystem, elements.Single(e => e.Name == "holiday photo.jpg"), disk["photo.out"]));
