@@ -40,7 +40,6 @@ namespace FileRecovery.Classes
         {
             BytesPerSector = BitConverter.ToUInt16(bytes, 11);
             SectorsInCluster = bytes[13];
-            TotalSectors = BitConverter.ToUInt64(bytes, 40);
             MftCluster = BitConverter.ToUInt64(bytes, 48);
             sbyte clustersPerRecord = (sbyte)bytes[64];
             FileRecordSize = clustersPerRecord > 0 ? (UInt32)(clustersPerRecord * ClusterSize) : 1u << -clustersPerRecord;
