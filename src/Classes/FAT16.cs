@@ -269,8 +269,8 @@ namespace FileRecovery.Classes
                 }
                 ProcessedClusters.Add(cl);
                 var sector = cl == 0 ? RootDirectorySector : FirstClusterSector + (ulong)cl * SectorsInCluster;
-                bytes = ReadSector(Pointer, SectorsInCluster * BytesPerSector, Offset + (long)sector * BytesPerSector);
-                for (int i = 0; i < SectorsInCluster * BytesPerSector; i += 32)
+                bytes = ReadSector(Pointer, (cl == 0 ? (uint)RootDirSectors : SectorsInCluster) * BytesPerSector, Offset + (long)sector * BytesPerSector);
+                for (int i = 0; i < bytes.Length; i += 32)
                 {
                     byte[] entrybytes = new byte[32];
                     System.Buffer.BlockCopy(bytes, i, entrybytes, 0, 32);
@@ -303,7 +303,7 @@ namespace FileRecovery.Classes
                             byte[] newentrybytes = new byte[32];
                             i += 32;
 
-                            if (i == BytesPerSector * SectorsInCluster)
+                            if (i == bytes.Length)
                             {
                                 j += 1;
 
@@ -359,7 +359,7 @@ namespace FileRecovery.Classes
                 {
                     if (!fe.IsDeleted)
                     {
-                        var fileCluster = (UInt32)fe.DIR_FstClusLO;
+                        var fileCluster = (UInt32)(fe.DIR_FstClusHI << 16 | fe.DIR_FstClusLO);
                         var fileSector = FirstDataSector + (fileCluster - 2) * SectorsInCluster;
                         clust.Add(fileSector);
                     }
@@ -392,7 +392,7 @@ namespace FileRecovery.Classes
                     Parent.FilesInFolder++;
                     if (FATType == FileSystemTypes.FAT16)
                     {
-                        var fileCluster = (UInt32)fe.DIR_FstClusLO;
+                        var fileCluster = (UInt32)(fe.DIR_FstClusHI << 16 | fe.DIR_FstClusLO);
                         var fileSector = FirstDataSector + (fileCluster - 2) * SectorsInCluster;
                         info.FirstFileSector = fileSector;
 
@@ -421,7 +421,7 @@ namespace FileRecovery.Classes
                         IsFile = true,
                         Size = fe.FileSize
                     };
-                    var fileCluster = (UInt32)fe.DIR_FstClusLO;
+                    var fileCluster = (UInt32)(fe.DIR_FstClusHI << 16 | fe.DIR_FstClusLO);
                     var fileSector = FirstDataSector + (fileCluster - 2) * SectorsInCluster;
                     info.FirstFileSector = fileSector;
 

@@ -33,9 +33,18 @@ namespace FileRecovery.Classes
             return list;
         }
 
+        private List<PartitionDrive> partitionDrives;
+
+        /// <summary>
+        /// The disk's partitions, read once, so that every scan of the disk shares their file systems.
+        /// </summary>
         public List<PartitionDrive> GetPartitionDrives()
         {
-            var list = new List<PartitionDrive>();
+            if (partitionDrives != null)
+            {
+                return partitionDrives;
+            }
+            var list = partitionDrives = new List<PartitionDrive>();
             string query = string.Format("ASSOCIATORS OF {{Win32_DiskDrive.DeviceID='{0}'}} WHERE AssocClass = Win32_DiskDriveToDiskPartition", DeviceID.Replace("\\", "\\\\"));
             foreach (ManagementObject mo in new ManagementObjectSearcher(query).Get())
             {

@@ -445,6 +445,7 @@ namespace FileRecovery.Components
 
             // Hidden until a selection has loaded something.
             this.ucPreviewPanel.Visible = false;
+            this.previewRun = true;
             // Lowest priority so file reads for the preview yield to the UI thread.
             new Thread(this.Preview) { Priority = ThreadPriority.Lowest }.Start();
         }

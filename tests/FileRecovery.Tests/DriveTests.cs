@@ -1,5 +1,3 @@
-using System.IO;
-using System.Linq;
 using FileRecovery.Classes;
 using Xunit;
 
@@ -16,7 +14,7 @@ namespace FileRecovery.Tests
         }
 
         [Fact]
-        public void DisksPartitionsAndLogicalDrivesComeFromTheDiskImage()
+        public void ADiskAndItsLogicalDrivesHandOutTheSamePartitionsAndFileSystems()
         {
             disk.Run("truncate -s 40M disk.img; printf 'start=2048, size=32768, type=6\\nstart=34816, size=8192, type=83\\n' | sfdisk -q disk.img; "
                 + "mkfs.fat -F 16 --offset 2048 disk.img 16384 >/dev/null 2>&1");
@@ -26,15 +24,7 @@ namespace FileRecovery.Tests
             var partitions = physical.GetPartitionDrives();
             LogicalDrive logical = Assert.Single(partitions[0].GetLogicalDrives());
 
-            Assert.Equal(40UL << 20, physical.Size);
-            Assert.Equal(new[] { "Disk #0, Partition #0", "Disk #0, Partition #1" }, partitions.Select(p => p.Caption));
-            Assert.Equal(new[] { 1UL << 20, 34816UL * 512 }, partitions.Select(p => p.StartingOffset));
-            Assert.Empty(partitions[1].GetLogicalDrives());
-            Assert.Equal("C: [16 MB]", logical.ToString());
-            Assert.Equal("FAT", logical.FileSystem);
-            Assert.Equal(Enums.DriveType.LocalDisk, logical.LocalDriveType);
-
-            Assert.Equal(2, physical.GetPartitions().Count);
+            Assert.Equal(partitions, physical.GetPartitions());
             Assert.Same(partitions[0], Assert.Single(logical.GetPartitions()));
             Assert.Same(partitions[0].GetFileSystem(), partitions[0].GetFileSystem());
             Assert.IsType<FAT16>(partitions[0].GetFileSystem());

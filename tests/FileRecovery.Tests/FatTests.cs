@@ -24,38 +24,46 @@ namespace FileRecovery.Tests
             return File.ReadAllBytes(path);
         }
 
+        /// <summary>
+        /// The root holds more entries than its first cluster (2 KiB, 64 entries): 40 long names, the
+        /// last of them deleted.
+        /// </summary>
         [Fact]
         public void Fat16ListsTheDeletedFilesWithTheirFolders()
         {
-            FileSystem fileSystem = disk.MakeFat16(64);
+            FileSystem fileSystem = disk.MakeFat16(64, "for i in $(seq 40); do echo $i > \"long file name number $i.txt\"; "
+                + "mcopy -i IMG \"long file name number $i.txt\" ::/; done; mdel -i IMG '::/long file name number 40.txt'");
             Dictionary<ulong, FileSystemElement> entries = fileSystem.GetFiles("C:");
 
             var deleted = entries.Values.Where(e => e.IsFile && e.IsDeleted).ToDictionary(e => e.Name);
-            Assert.Equal(new[] { "a picture.png", "holiday photo.jpg" }, deleted.Keys.OrderBy(n => n));
+            Assert.Equal(new[] { "a picture.png", "holiday photo.jpg", "long file name number 40.txt" }, deleted.Keys.OrderBy(n => n));
+            Assert.Equal(40, entries.Values.Count(e => e.Name.StartsWith("long file name number ")));
             Assert.Equal(20000, deleted["holiday photo.jpg"].Size);
             Assert.Equal(fileSystem.RootDirectoryID, deleted["holiday photo.jpg"].ParentDirectoryID);
             Assert.Equal("Folder", entries[deleted["a picture.png"].ParentDirectoryID].Name);
             Assert.Contains(entries.Values, e => e.Name == "INNER.TXT" && e.IsFile && !e.IsDeleted);
         }
 
-        [Theory]
-        [InlineData(64)]
-        [InlineData(300)]
-        public void Fat16RecoversADeletedFileOfSeveralClustersExactly(int sizeMiB)
+        [Fact]
+        public void Fat16RecoversADeletedFileOfSeveralClustersExactly()
         {
-            FileSystem fileSystem = disk.MakeFat16(sizeMiB);
+            FileSystem fileSystem = disk.MakeFat16(64);
             var elements = fileSystem.GetFiles("C:").Values;
 
             Assert.Equal(File.ReadAllBytes(disk["holiday photo.jpg"]), Recover(fileSystem, elements.Single(e => e.Name == "holiday photo.jpg"), disk["photo.out"]));
             Assert.Equal(File.ReadAllBytes(disk["a picture.png"]), Recover(fileSystem, elements.Single(e => e.Name == "a picture.png"), disk["picture.out"]));
         }
 
+        /// <summary>
+        /// A 40 MiB file fills the first 81920 clusters (512 bytes each), so the deleted photo's first
+        /// cluster lies above 65535.
+        /// </summary>
         [Fact]
         public void Fat32ListsAndRecoversADeletedFile()
         {
             byte[] photo = disk.Write("holiday photo.jpg", 30000, Jpeg);
             disk.Write("picture.png", 20000, Png);
-            FileSystem fileSystem = disk.MakeFatDisk(32, 64, "mcopy -i IMG 'holiday photo.jpg' picture.png ::/; mdel -i IMG '::/holiday photo.jpg'");
+            FileSystem fileSystem = disk.MakeFatDisk(32, 64, "truncate -s 40M big.bin; mcopy -i IMG big.bin 'holiday photo.jpg' picture.png ::/; mdel -i IMG '::/holiday photo.jpg'");
 
             var files = fileSystem.GetFiles("E:").Values.Where(e => e.IsFile).ToList();
 

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using FileRecovery.Classes;
 using Xunit;
 
 namespace FileRecovery.Tests
@@ -35,9 +34,9 @@ namespace FileRecovery.Tests
         }
 
         [Fact]
-        public void AnUnknownPartitionIsFullScannedAloneAndEachFileSizedUpToTheNextSignature()
+        public void AnUnknownPartitionIsFullScannedAloneAndEachFileRecoveredUpToTheNextSignature()
         {
-            MakeUnknownPartition();
+            byte[] partition = MakeUnknownPartition();
             using (var window = new ProgramWindow(disk["disk.img"]))
             {
                 window.ScanDrive("Disk #0, Partition #0");
@@ -47,22 +46,10 @@ namespace FileRecovery.Tests
                 Assert.Equal(new long[] { 32768, 81920, 40960 }, items.Select(i => i.Element.Size));
                 Assert.All(items, i => Assert.Equal("Lost Files", i.Path));
                 Assert.Empty(window.Questions);
+                MemoryStream preview;
+                items[1].FileSystem.RecoverFile(items[1].Element, disk["File2.png"], out preview);
+                Assert.Equal(partition.Skip(40960).Take(81920), File.ReadAllBytes(disk["File2.png"]));
             }
-        }
-
-        [Fact]
-        public void ALostFileIsRecoveredFromItsFirstSectorForItsSize()
-        {
-            byte[] partition = MakeUnknownPartition();
-            FileSystem fileSystem = FileSystem.GetFileSystem(disk["disk.img"], 1 << 20, partition.Length);
-            fileSystem.GetFiles("Disk #0, Partition #0");
-            fileSystem.BeginFullScan();
-            LostFileInfo png = fileSystem.fullScan.lostFiles.Values.Single(f => f.FileName == "File2.png");
-            MemoryStream preview;
-
-            fileSystem.RecoverFile(new FileSystemElement { FirstFileSector = png.SectorNumber, Size = (long)png.Size, IsFile = true }, disk["File2.png"], out preview);
-
-            Assert.Equal(partition.Skip(40960).Take(81920), File.ReadAllBytes(disk["File2.png"]));
         }
 
         [Fact]
@@ -72,7 +59,7 @@ namespace FileRecovery.Tests
                 + "printf 'PK\\003\\004' | dd of=disk.img bs=1 seek=$((65 * 1048576 - 2048)) conv=notrunc 2>/dev/null");
             using (var window = new ProgramWindow(disk["disk.img"]) { Answer = System.Windows.Forms.DialogResult.OK })
             {
-                window.ScanDrive("Disk #0, Partition #0");
+                window.ScanDrive(disk["disk.img"]);
 
                 Assert.Equal(new[] { "Execute sector-wise search?" }, window.Questions);
                 Assert.Equal(new[] { "File1.jpg", "a picture.png", "holiday photo.jpg" }, window.Form.FastScanResultStep.Items.Select(i => i.Element.Name).OrderBy(n => n, System.StringComparer.Ordinal));

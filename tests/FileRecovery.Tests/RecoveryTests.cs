@@ -15,8 +15,9 @@ namespace FileRecovery.Tests
         }
 
         /// <summary>
-        /// The found items go on from step to step; the PNG, checked through the "png" filter, is
-        /// written beside a file of its name in the target folder, or in its own folder below it.
+        /// The found items go on from step to step; after Back, a selected row is previewed again. The
+        /// PNG, checked through the "png" filter, is written beside a file of its name in the target
+        /// folder, or in its own folder below it.
         /// </summary>
         [Theory]
         [InlineData(false)]
@@ -35,6 +36,10 @@ namespace FileRecovery.Tests
                 filter.SelectedNode = filter.Nodes[0].Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>()).Single(n => (string)n.Tag == "png");
                 ToolStrip toolStrip = ProgramWindow.Find<ToolStrip>(form.FastScanResultStep, "toolStrip1");
                 ((ToolStripDropDownButton)toolStrip.Items["ddCheck"]).DropDownItems["btnToolCheckAll"].PerformClick();
+                form.Wizard.Next();
+                form.Wizard.Back();
+                ProgramWindow.Find<ListView>(form.FastScanResultStep, "lvSubElements").Items[0].Selected = true;
+                window.WaitFor(() => ProgramWindow.Find<Control>(form.FastScanResultStep, "ucPreviewPanel").Visible);
                 form.Wizard.Next();
                 ProgramWindow.Find<TextBox>(form.TargetFolderStep, "tbFolder").Text = disk["target"];
                 ProgramWindow.Find<CheckBox>(form.TargetFolderStep, "cbKeepFolderStructure").Checked = keepFolderStructure;
