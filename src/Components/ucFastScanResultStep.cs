@@ -445,6 +445,8 @@ namespace FileRecovery.Components
 
             // Hidden until a selection has loaded something.
             this.ucPreviewPanel.Visible = false;
+            // A row selected before leaving the step is previewed again when it is selected anew.
+            this.previewItem = null;
             this.previewRun = true;
             // Lowest priority so file reads for the preview yield to the UI thread.
             new Thread(this.Preview) { Priority = ThreadPriority.Lowest }.Start();
