@@ -147,7 +147,7 @@ namespace FileRecovery.Classes
 
                 for (int n = 1; n < clusters.Count; n++)
                 {
-                    if ((currentRun.StartCluster + currentRun.Length + 1) != clusters[n])
+                    if ((currentRun.StartCluster + currentRun.Length) != clusters[n])
                     {
                         runs.Add(new DataRun() { Length = currentRun.Length, StartCluster = currentRun.StartCluster });
                         currentRun = new DataRun();
@@ -504,7 +504,7 @@ namespace FileRecovery.Classes
             BinaryWriter bw = null;
 
             if (!onlyPreview)
-                bw = new BinaryWriter(File.OpenWrite(Path));
+                bw = new BinaryWriter(File.Create(Path));
 
             RecoveredProgress = 0;
             byte[] bytes;

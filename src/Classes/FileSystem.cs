@@ -68,7 +68,7 @@ namespace FileRecovery.Classes
             DrivePath = Path;
             var handle = OpenDrive(Path);
 
-            if (handle == IntPtr.Zero)
+            if (handle == new IntPtr(-1))
             {
                 return null;
             }

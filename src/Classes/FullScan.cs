@@ -95,7 +95,7 @@ namespace FileRecovery.Classes
             {
                 Thread.Sleep(50);
             }
-            while (totalFullScanThreads != 0);
+            while (totalFullScanThreads != 0 || semaphor);
 
 
             {

@@ -190,7 +190,7 @@ namespace FileRecovery.Classes
         {
             var onlyPreview = string.IsNullOrEmpty(Path);
             memoryStream = new MemoryStream();
-            Stream output = onlyPreview ? (Stream)memoryStream : File.OpenWrite(Path);
+            Stream output = onlyPreview ? (Stream)memoryStream : File.Create(Path);
             RecoveredProgress = 0;
             byte[] data;
             if (residentData.TryGetValue(FI.FileReference, out data))

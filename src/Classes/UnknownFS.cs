@@ -30,7 +30,7 @@ namespace FileRecovery.Classes
             memoryStream = new MemoryStream();
             RecoveredProgress = 0;
             var onlyPreview = string.IsNullOrEmpty(Path);
-            RecoverSectors(FI, onlyPreview, onlyPreview ? null : new BinaryWriter(File.OpenWrite(Path)), memoryStream);
+            RecoverSectors(FI, onlyPreview, onlyPreview ? null : new BinaryWriter(File.Create(Path)), memoryStream);
         }
     }
 }

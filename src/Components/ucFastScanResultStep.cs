@@ -550,6 +550,10 @@ namespace FileRecovery.Components
                     // The stream is tried as an image first. If Bitmap cannot decode it, it throws
                     // and the bytes are shown as text instead.
                     Bitmap objBmpImage = new Bitmap(memoryStream, true);
+                    if (this.ucPicturePanel.BackgroundImage != null)
+                    {
+                        this.ucPicturePanel.BackgroundImage.Dispose();
+                    }
                     this.ucPicturePanel.BackgroundImage = objBmpImage;
                     this.lblDimension.Text = string.Format("{0}x{1}", objBmpImage.Width, objBmpImage.Height);
                     this.ucPicturePanel.Visible = true;

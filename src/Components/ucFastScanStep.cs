@@ -176,6 +176,7 @@ namespace FileRecovery.Components
                     {
                         System.Windows.Forms.MessageBox.Show(this.FindForm(), StringTranslator.Translate("Could not find the deleted files or File System is not supported."));
                     }
+                    timer.Stop();
                     GetWizard().Back();
                 }
                 else
@@ -198,9 +199,9 @@ namespace FileRecovery.Components
         void worker_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
             // A full scan starts without asking when the fast scan found nothing. Otherwise the
-            // user chooses, and declining finishes the step at once.
-            bool doFullScan = Items.Count == 0;
-            if (!doFullScan && MessageBox.Show(this.FindForm(), StringTranslator.Translate("We can find more files if you perform a full disk scan.") + "\r\n" + StringTranslator.Translate("Notice: Full scan can take several hours."), StringTranslator.Translate("Execute sector-wise search?"), MessageBoxButtons.OKCancel) == DialogResult.OK)
+            // user chooses, and declining finishes the step at once. After Stop, none starts.
+            bool doFullScan = Items.Count == 0 && !isCanceled;
+            if (!doFullScan && !isCanceled && MessageBox.Show(this.FindForm(), StringTranslator.Translate("We can find more files if you perform a full disk scan.") + "\r\n" + StringTranslator.Translate("Notice: Full scan can take several hours."), StringTranslator.Translate("Execute sector-wise search?"), MessageBoxButtons.OKCancel) == DialogResult.OK)
             {
                 doFullScan = true;
             }

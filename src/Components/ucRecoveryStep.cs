@@ -98,10 +98,15 @@ namespace FileRecovery.Components
 
         void worker_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
-            // Only Next is enabled. A last tick shows the final counts after the timer stops.
+            // Only Next is enabled. A last tick shows the final counts after the timer stops; an
+            // error that ended the recovery is shown.
             base.BtnsEnableChange(false, true);
             timer.Stop();
             timer_Tick(null, null);
+            if (e.Error != null)
+            {
+                MessageBox.Show(this.FindForm(), e.Error.Message, StringTranslator.Translate("Error"));
+            }
         }
 
         //Do the recovery operation

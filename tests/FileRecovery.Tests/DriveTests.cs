@@ -29,6 +29,9 @@ namespace FileRecovery.Tests
             Assert.Same(partitions[0].GetFileSystem(), partitions[0].GetFileSystem());
             Assert.IsType<FAT16>(partitions[0].GetFileSystem());
             Assert.IsType<UnknownFS>(partitions[1].GetFileSystem());
+            System.IO.File.Delete(disk["disk.img"]);
+            partitions[1].Clear();
+            Assert.Null(partitions[1].GetFileSystem());
         }
     }
 }

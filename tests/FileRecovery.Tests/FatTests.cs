@@ -55,6 +55,20 @@ namespace FileRecovery.Tests
         }
 
         /// <summary>
+        /// A file written after the deletions fills the freed clusters on both sides of Folder's
+        /// cluster, so its chain skips that one cluster.
+        /// </summary>
+        [Fact]
+        public void Fat16ReadsAFileWhoseClusterChainSkipsACluster()
+        {
+            byte[] whole = disk.Write("whole.bin", 30000);
+            FileSystem fileSystem = disk.MakeFat16(64, "mcopy -i IMG whole.bin ::/");
+            var elements = fileSystem.GetFiles("C:").Values;
+
+            Assert.Equal(whole, Recover(fileSystem, elements.Single(e => e.Name == "WHOLE.BIN"), disk["whole.out"]));
+        }
+
+        /// <summary>
         /// A 40 MiB file fills the first 81920 clusters (512 bytes each), so the deleted photo's first
         /// cluster lies above 65535.
         /// </summary>

@@ -52,5 +52,29 @@ namespace FileRecovery.Tests
                 Assert.Equal("another file", File.ReadAllText(Path.Combine(folder, "a picture.png")));
             }
         }
+
+        /// <summary>
+        /// A folder of the first checked file's name stands where the file is to be written.
+        /// </summary>
+        [Fact]
+        public void AFileThatCannotBeWrittenIsReported()
+        {
+            disk.MakeFat16(64);
+            Directory.CreateDirectory(disk["target/holiday photo.jpg"]);
+            using (var window = new ProgramWindow(disk["disk.img"]))
+            {
+                MainForm form = window.Form;
+                window.ScanDrive("Disk #0, Partition #0");
+                ToolStrip toolStrip = ProgramWindow.Find<ToolStrip>(form.FastScanResultStep, "toolStrip1");
+                ((ToolStripDropDownButton)toolStrip.Items["ddCheck"]).DropDownItems["btnToolCheckAll"].PerformClick();
+                form.Wizard.Next();
+                ProgramWindow.Find<TextBox>(form.TargetFolderStep, "tbFolder").Text = disk["target"];
+                form.Wizard.Next();
+                window.WaitFor(() => window.Questions.Count > 1);
+
+                Assert.Equal(new[] { "Execute sector-wise search?", "Error" }, window.Questions);
+                Assert.Equal("Total files: 0 of 2", ProgramWindow.Find<Label>(form.RecoveryStep, "lblTotalFiles").Text);
+            }
+        }
     }
 }
