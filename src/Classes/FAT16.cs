@@ -40,9 +40,9 @@ namespace FileRecovery.Classes
         public void ProcessFirstSector(byte[] bytes, long offset)
         {
             BytesPerSector = BitConverter.ToUInt16(bytes, 11);
-            SectorsInCluster = (Byte)BitConverter.ToChar(bytes, 13);
+            SectorsInCluster = bytes[13];
             BPB_ResvdSecCnt = BitConverter.ToUInt16(bytes, 14);
-            BPB_NumFATs = (Byte)BitConverter.ToChar(bytes, 16);
+            BPB_NumFATs = bytes[16];
 
             BPB_RootEntCnt = BitConverter.ToUInt16(bytes, 17);
             BPB_TotSec16 = BitConverter.ToUInt16(bytes, 19);
@@ -58,8 +58,8 @@ namespace FileRecovery.Classes
             FATSz = BPB_FATSz16 != 0 ? BPB_FATSz16 : BPB_FATSz32;
             FirstDataSector = BPB_ResvdSecCnt + (BPB_NumFATs * FATSz) + RootDirSectors;
             TotalSects = (BPB_TotSec16 != 0 ? BPB_TotSec16 : BPB_TotSec32);
-            var CountOfClust = TotalSects - (BPB_ResvdSecCnt + (BPB_NumFATs * FATSz) + RootDirSectors);
-            CountOfClusters = CountOfClust / SectorsInCluster;
+            DataSec = TotalSects - (BPB_ResvdSecCnt + (BPB_NumFATs * FATSz) + RootDirSectors);
+            CountOfClusters = DataSec / SectorsInCluster;
 
             if (CountOfClusters < 4085)
             {
@@ -88,7 +88,6 @@ namespace FileRecovery.Classes
         {
             byte[] bytes;
             uint i = 0;
-            ushort c = 0;
 
             for (long sector = 0; sector < (long)FATSz; sector++)
             {
@@ -98,9 +97,7 @@ namespace FileRecovery.Classes
                 {
                     for (int n = 0; n < BytesPerSector; n += 2)
                     {
-                        c = BitConverter.ToUInt16(bytes, (int)n);
-                        FatClusters[i] = c;
-                        i++;
+                        FatClusters[i++] = BitConverter.ToUInt16(bytes, n);
                     }
                 }
                 else if (FATType == FileSystemTypes.FAT32)
@@ -173,7 +170,7 @@ namespace FileRecovery.Classes
             string name = ascii.GetString(bytes, 0, 11);
 
             fe.Name = name.Trim();
-            fe.Attribute = (Attributes)(Byte)BitConverter.ToChar(bytes, 11);
+            fe.Attribute = (Attributes)bytes[11];
 
             if ((fe.Attribute & Attributes.ATTR_DIRECTORY) == 0 && fe.Name.Length == 11)
             {
@@ -204,10 +201,10 @@ namespace FileRecovery.Classes
 
             foreach (var longName in Names)
             {
-                var ascii = Encoding.Unicode;
-                name += ascii.GetString(longName.bytes, 1, 10);
-                name += ascii.GetString(longName.bytes, 14, 12);
-                name += ascii.GetString(longName.bytes, 28, 4);
+                var unicode = Encoding.Unicode;
+                name += unicode.GetString(longName.bytes, 1, 10);
+                name += unicode.GetString(longName.bytes, 14, 12);
+                name += unicode.GetString(longName.bytes, 28, 4);
             }
             if (name.IndexOf('\0') != -1)
             {
@@ -215,7 +212,7 @@ namespace FileRecovery.Classes
             }
 
             fe.Name = name.Trim();
-            fe.Attribute = (Attributes)(Byte)BitConverter.ToChar(bytes, 11);
+            fe.Attribute = (Attributes)bytes[11];
 
             fe.DIR_FstClusLO = BitConverter.ToUInt16(bytes, 26);
             fe.DIR_FstClusHI = BitConverter.ToUInt16(bytes, 20);
@@ -258,7 +255,7 @@ namespace FileRecovery.Classes
             byte[] bytes;
             bool breaker = false;
 
-            List<FatEntity> MFTBlocks = new List<FatEntity>();
+            List<FatEntity> fatEntities = new List<FatEntity>();
             for (int j = 0; j < clusters.Count; j++)
             {
                 uint cl = clusters[j];
@@ -346,14 +343,14 @@ namespace FileRecovery.Classes
                                 breaker = true;
                                 break;
                             }
-                            MFTBlocks.Add(fe);
+                            fatEntities.Add(fe);
                         }
                     }
                 }
             }
 
             List<UInt64> clust = new List<UInt64>();
-            foreach (var fe in MFTBlocks)
+            foreach (var fe in fatEntities)
             {
                 if ((fe.Attribute & Attributes.ATTR_DIRECTORY) != 0)
                 {
@@ -365,7 +362,7 @@ namespace FileRecovery.Classes
                     }
                 }
             }
-            foreach (var fe in MFTBlocks)
+            foreach (var fe in fatEntities)
             {
                 if ((fe.Attribute & Attributes.ATTR_DIRECTORY) != 0)
                 {
@@ -456,18 +453,18 @@ namespace FileRecovery.Classes
             Dictionary<UInt64, FileSystemElement> entities = new Dictionary<UInt64, FileSystemElement>();
             lock (entities)
             {
-                FileSystemElement m_RootInfo = new FileSystemElement
+                FileSystemElement rootInfo = new FileSystemElement
                 {
                     Name = rootName,
                     FileReference = FileEntryRoot_Files,
                     ParentDirectoryID = 0,
                 };
-                if (!entities.ContainsKey(m_RootInfo.FileReference))
+                if (!entities.ContainsKey(rootInfo.FileReference))
                 {
-                    entities.Add(m_RootInfo.FileReference, m_RootInfo);
+                    entities.Add(rootInfo.FileReference, rootInfo);
                 }
 
-                var list = ProcessFATDirectories(RootDirectorySector, ref StartNumber, m_RootInfo);
+                var list = ProcessFATDirectories(RootDirectorySector, ref StartNumber, rootInfo);
                 foreach (var item in list.Values)
                 {
                     FileSectors[item.FirstFileSector] = item.FileReference;

@@ -34,7 +34,6 @@ namespace FileRecovery.Classes
         public long RecoveredProgress;
         public bool isCanceled;
         public Int64 PreviewSize = 1048576; //1024 Kb
-        byte[] BytesRead = new byte[512];
 
         public FileSystem()
         {
@@ -92,8 +91,7 @@ namespace FileRecovery.Classes
             byte[] buffer = new byte[8];
             for (int i = 0; i < buffer.Length; i++)
             {
-                int index = start + i;
-                buffer[i] = bytes[index];
+                buffer[i] = bytes[start + i];
             }
             string name = Encoding.ASCII.GetString(buffer).Trim();
 
@@ -101,8 +99,7 @@ namespace FileRecovery.Classes
             buffer = new byte[8];
             for (int i = 0; i < buffer.Length; i++)
             {
-                int index = start + i;
-                buffer[i] = bytes[index];
+                buffer[i] = bytes[start + i];
             }
 
             name = Encoding.ASCII.GetString(buffer).Trim();
@@ -120,8 +117,7 @@ namespace FileRecovery.Classes
                 buffer = new byte[8];
                 for (int i = 0; i < buffer.Length; i++)
                 {
-                    int index = start + i;
-                    buffer[i] = bytes[index];
+                    buffer[i] = bytes[start + i];
                 }
                 name = Encoding.ASCII.GetString(buffer).Trim();
 
@@ -137,17 +133,16 @@ namespace FileRecovery.Classes
                     buffer = new byte[4];
                     for (int i = 0; i < buffer.Length; i++)
                     {
-                        int index = start + i;
-                        buffer[i] = bytes[index];
+                        buffer[i] = bytes[start + i];
                     }
                     name = Encoding.ASCII.GetString(buffer).Trim();
 
                     if (name.Contains("NTFS"))
                     {
-                        NTFS nfts = new NTFS();
-                        nfts.Offset= offset;
-                        nfts.Init(bytes);
-                        return nfts;
+                        NTFS ntfs = new NTFS();
+                        ntfs.Offset= offset;
+                        ntfs.Init(bytes);
+                        return ntfs;
                     }
                     else
                     {
