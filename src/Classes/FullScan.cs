@@ -70,7 +70,6 @@ namespace FileRecovery.Classes
                 }
                 byte[] bytes = SectorReader.Read(fileSystem.Pointer, (long)readSize, fileSystem.Offset + (long)sector * bytesPerSector);
 
-                fullScanPartInfo.StartSector = sector;
                 fullScanPartInfo.Bytes = bytes;
  
  
@@ -98,37 +97,28 @@ namespace FileRecovery.Classes
             while (totalFullScanThreads != 0 || semaphor);
 
 
+            List<ulong> signatureSectors = new List<ulong>();
+
+            foreach (ulong l in fileSystem.FileSectors.Keys)
             {
-                List<ulong> signatureSectors = new List<ulong>();
+                signatureSectors.Add(l);
+            }
+            // Sorted so that the entry after a file's own sector is the nearest later
+            // signature sector.
+            signatureSectors.Sort();
 
-                foreach (ulong l in fileSystem.FileSectors.Keys)
+            int cnt = signatureSectors.Count;
+            foreach (LostFileInfo lif in lostFiles.Values)
+            {
+                int idx = signatureSectors.IndexOf(lif.SectorNumber);
+                // A file at the last signature sector has no later start, so its Size
+                // is left as it was.
+                if (idx != -1 && idx < cnt - 1)
                 {
-                    signatureSectors.Add(l);
-                }
-                // Sorted so that the entry after a file's own sector is the nearest later
-                // signature sector.
-                signatureSectors.Sort();
-
-                {
-                    int cnt = signatureSectors.Count;
-
-                    {
-                        int idx = 0;
-                        ulong ns = 0;
-                        foreach (LostFileInfo lif in lostFiles.Values)
-                        {
-                            idx = signatureSectors.IndexOf(lif.SectorNumber);
-                            // A file at the last signature sector has no later start, so its Size
-                            // is left as it was.
-                            if (idx != -1 && idx < cnt - 1)
-                            {
-                                ns = signatureSectors[idx + 1];
-                                // Example: a file at sector 100 with the next signature at sector
-                                // 140 gets (140 − 100) × 512 = 20480 bytes.
-                                lif.Size = (ns - lif.SectorNumber) * bytesPerSector;
-                            }
-                        }
-                    }
+                    ulong ns = signatureSectors[idx + 1];
+                    // Example: a file at sector 100 with the next signature at sector
+                    // 140 gets (140 − 100) × 512 = 20480 bytes.
+                    lif.Size = (ns - lif.SectorNumber) * bytesPerSector;
                 }
             }
         }
@@ -152,9 +142,7 @@ namespace FileRecovery.Classes
                 // the FileSectors key.
                 currentSector = m + partInfo.StartSector; 
 
-                if (currentSector < 0)
-                    isValid = false;
-                else if (fileSystem.FileSectors.ContainsKey(currentSector))
+                if (fileSystem.FileSectors.ContainsKey(currentSector))
                     isValid = false;
 
                 if (isValid)

@@ -26,28 +26,26 @@ namespace FileRecovery.Classes
 
             Signatures.LoadSignatures();
 
-            bool b = false;
             foreach (KeyValuePair<int, Signatures.FileSignatures> kvp in Signatures.SignaturesList)
             {
-                b = true;
+                bool fitsInSector = true;
                 foreach (Signatures.Signature s in kvp.Value.signatures)
                 {
                     // Only signatures that lie entirely within the first 512 bytes are kept, so
                     // that the check reads no further than one sector from the cluster start.
                     if (s.bytes.Length + s.offset > 512)
                     {
-                        b = false;
+                        fitsInSector = false;
                     }
                 }
-                if (b)
+                if (fitsInSector)
                 {
                     FileSignatures.Add(kvp.Key, kvp.Value);
                 }
 
             }
 
-            Dictionary<int, Signatures.FileSignatures> fileSigList = FileSignatures;
-            Console.WriteLine("Total signatures: " + fileSigList.Count.ToString());
+            Console.WriteLine("Total signatures: " + FileSignatures.Count.ToString());
 
 
             // Fills every byte value with an empty list so lookups below never miss a key.
@@ -59,11 +57,10 @@ namespace FileRecovery.Classes
                 SignaturesFor3[(byte)i] = new List<int>();
             }
 
-            byte bt = 0;
             for (int i = 0; i < 256; i++)
             {
-                bt = (byte)i;
-                foreach (Signatures.FileSignatures fs in fileSigList.Values)
+                byte bt = (byte)i;
+                foreach (Signatures.FileSignatures fs in FileSignatures.Values)
                 {
                     if (IsSignatureValidForByte(fs, 0, bt))
                     {

@@ -68,18 +68,16 @@ namespace FileRecovery.Classes
             if (SignaturesList != null)
                 return;
 
-            worker_DoWork();
+            ReadSignatures();
         }
 
-        static void worker_DoWork()
+        static void ReadSignatures()
         {
             if (SignaturesList == null)
                 SignaturesList = new Dictionary<int, FileSignatures>();
 
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.LoadXml(FileRecovery.Properties.Resources.signatures);
-
-            int mxlen = MainForm.ExtensionsList.Count;
 
             foreach (XmlNode xn in xmlDoc.DocumentElement.ChildNodes)
             {
@@ -92,7 +90,7 @@ namespace FileRecovery.Classes
                 FileSignatures tmp = new FileSignatures();
                 tmp.signatures = new List<Signature>();
 
-                bool b = false;
+                bool hasEmptyBytes = false;
 
                 foreach (XmlNode xn2 in xn.ChildNodes)
                 {
@@ -128,7 +126,7 @@ namespace FileRecovery.Classes
                                     sig.bytes = StringToByteArray(xn4.InnerText, tmp.extension);
                                     signatureLength += sig.bytes.Length;
                                     if (sig.bytes.Length == 0)
-                                        b = true;
+                                        hasEmptyBytes = true;
                                 }
 
                                 if (xn4.Name == "Offset")
@@ -147,7 +145,7 @@ namespace FileRecovery.Classes
 
                 }
                 // A type is left out if any of its Bytes entries is empty or of odd length.
-                if (!b)
+                if (!hasEmptyBytes)
                     SignaturesList.Add(tmp.ID, tmp);
             }
         }
