@@ -53,7 +53,7 @@ namespace FileRecovery.Classes
             }
             else if (this is LogicalDrive)
             {
-                var parent = (this as LogicalDrive).Parent;
+                var parent = Parent;
                 if (parent != null && parent is PartitionDrive)
                 {
                     list.Add(parent as PartitionDrive);

@@ -230,7 +230,7 @@ namespace FileRecovery.Classes
         public FileRecovery.Enums.DriveType LocalDriveType
         {
             get{
-                return (FileRecovery.Enums.DriveType)(int)this.DriveType;
+                return (FileRecovery.Enums.DriveType)this.DriveType;
             }
         }
     }

@@ -71,7 +71,7 @@ namespace FileRecovery.Components
             this.lblLoading.Text = StringTranslator.Translate(this.lblLoading.Text);
             this.tbSerch.KeyUp += this.tbSerch_KeyUp;
             this.pbSearch.Click += this.pbSearch_Click;
-            this.btnReset.Click += this.llResetCheckStats_Click;
+            this.btnReset.Click += this.btnReset_Click;
             this.tvFilter.AfterSelect += this.tvFilter_AfterSelect;
             this.btnToolCheckAll.Click += this.btnToolCheckAll_Click;
             this.btnToolUncheckAll.Click += this.btnToolUncheckAll_Click;
@@ -180,7 +180,7 @@ namespace FileRecovery.Components
             this.lvSubElements.Invalidate();
         }
 
-        private void llResetCheckStats_Click(object sender, EventArgs e)
+        private void btnReset_Click(object sender, EventArgs e)
         {
             // Reset clears every item, including those hidden by the current filter, unlike the
             // Check/Uncheck All actions, which act on FilteredItems only.
@@ -484,9 +484,7 @@ namespace FileRecovery.Components
                                         }), true);
 
                             this.prevewCompleted = false;
-                            MemoryStream memoryStream = new MemoryStream();
-                            // The out parameter replaces the stream created on the line above with
-                            // the one filled by RecoverFile.
+                            MemoryStream memoryStream;
                             this.tempItem.FileSystem.RecoverFile(this.tempItem.Element, null, out memoryStream);
 
                             ControlSafeInvoker.SafeInvoke(

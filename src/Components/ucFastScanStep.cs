@@ -22,12 +22,30 @@ namespace FileRecovery.Components
         public List<ResultItem> Items;
         public long TotalDeletedSize;
         public long TotalSize;
+        private System.ComponentModel.BackgroundWorker worker;
+        private System.ComponentModel.BackgroundWorker fullScanWorker;
         /// <summary>
-        /// isCanceled is the single stop signal. The workers poll it, and the timer passes it on to
-        /// the file system being scanned.
+        /// The single stop signal. The workers poll it, and the timer passes it on to the file
+        /// system being scanned.
         /// </summary>
-        private System.ComponentModel.BackgroundWorker worker; private System.ComponentModel.BackgroundWorker fullScanWorker; private bool isCanceled; private Timer timer; private long totalFiles; private FileSystem currentFileSystem;
-        private System.ComponentModel.IContainer components; private ProgressBar pbScan; private Label lblProgress; private Label lblEntriesCount; private PictureBox pictureBox1; private Label lblScanPartition; private Label lblTotalElements; private Button btnStop; private Label lblDeletedElements; private CommonLibrary.Components.ucBufferedPanel pnlFullScan; private Label lblFullScan; private Label lblFound; private CommonLibrary.Components.ucHorizontalSeparator ucHorizontalSeparator1; private Label lblSignatures;
+        private bool isCanceled;
+        private Timer timer;
+        private long totalFiles;
+        private FileSystem currentFileSystem;
+        private System.ComponentModel.IContainer components;
+        private ProgressBar pbScan;
+        private Label lblProgress;
+        private Label lblEntriesCount;
+        private PictureBox pictureBox1;
+        private Label lblScanPartition;
+        private Label lblTotalElements;
+        private Button btnStop;
+        private Label lblDeletedElements;
+        private CommonLibrary.Components.ucBufferedPanel pnlFullScan;
+        private Label lblFullScan;
+        private Label lblFound;
+        private CommonLibrary.Components.ucHorizontalSeparator ucHorizontalSeparator1;
+        private Label lblSignatures;
         private string partitionNameScan = "";
 
         public Drive selectedDrive { get; set; }
@@ -128,7 +146,7 @@ namespace FileRecovery.Components
                     // Multiplying before dividing keeps integer precision. Math.Max avoids
                     // division by zero when the sector count is 0. Example: 2,500 of 10,000
                     // sectors gives 25.
-                    ulong percentageSectors = (currentFileSystem.fullScan.sectorsDone * 100) / Math.Max((ulong)1, (ulong)currentFileSystem.fullScan.totalDiskSectors);
+                    ulong percentageSectors = (currentFileSystem.fullScan.sectorsDone * 100) / Math.Max((ulong)1, currentFileSystem.fullScan.totalDiskSectors);
                     lblFound.Text = string.Format(sFoundElements, currentFileSystem.fullScan.lostFiles.Count);
                     lblFullScan.Text = string.Format(sFullScan, currentFileSystem.fullScan.sectorsDone, currentFileSystem.fullScan.totalDiskSectors, percentageSectors);
                     lblSignatures.Text = string.Format(sSignatures, SigHelper.FileSignatures.Count); 

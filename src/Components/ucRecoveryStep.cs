@@ -17,7 +17,7 @@ namespace FileRecovery.Components
         public List<FileRecovery.Classes.ResultItem> Items { get; set; }
         public bool KeepFolderStructure { get; set; }
         public string TargetFolder { get; set; }
-        System.Windows.Forms.Timer timer = new Timer();
+        System.Windows.Forms.Timer timer;
         private System.ComponentModel.BackgroundWorker worker;
         private FileRecovery.Classes.ResultItem currentItem;
         private int recoveredFiles;
